@@ -10,7 +10,6 @@ using Garvatec.Windows.Local.Properties;
 using Garvatec.Windows.UI;
 using Loupe.Extensibility.Data;
 using LogMessageSeverity = Loupe.Extensibility.Data.LogMessageSeverity;
-using StartDirection = Loupe.Extensibility.Data.StartDirection;
 using Garvatec.Server.Client;
 using ListViewItem = System.Windows.Forms.ListViewItem;
 

@@ -3,9 +3,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using Garvatec.Messaging;
 using Garvatec.Monitor;
-using Garvatec.Monitor.ChangeSets;
 using Loupe.Extensibility.Data;
 
 namespace Garvatec.Windows.Local
