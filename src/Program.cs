@@ -67,6 +67,7 @@ namespace Garvatec.Windows.Local
                     bool set;
                     if (Boolean.TryParse(startValue, out set))
                     {
+                        SetRunAtStartup(set);
                     }
                 }
             }
@@ -84,8 +85,8 @@ namespace Garvatec.Windows.Local
         }
 
         /// <summary>
-        /// Called by the <see cref="MainWindow"/> when the application settings change
-        /// and we need to update the start at logon entry in the registry.
+        /// Called for the /SetAutoRun command line option
+        /// to update the start at logon entry in the registry.
         /// </summary>
         /// <param name="runAtStartup">if true, enable start at logon.  if false, disable start at logon</param>
         public static void SetRunAtStartup(bool runAtStartup)

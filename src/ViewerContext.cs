@@ -266,8 +266,8 @@ namespace Garvatec.Windows.Local {
 
         private void InitializeFirstInstance() {
             m_OpenMinimized = false;
-            // Any non-empty autoRun value counts; its content is not inspected. Only
-            // MainForm_Closed reads the resulting flag, to skip the still-running reminder.
+            // Any non-empty autoRun value counts; its content is not inspected. Started so, the
+            // viewer stays in the tray with no window, and MainForm_Closed skips the still-running reminder.
             string? openMinimizedArg = m_CommandArgs["autoRun"];
             if (!string.IsNullOrEmpty(openMinimizedArg)) {
                 m_OpenMinimized = true;
@@ -291,7 +291,12 @@ namespace Garvatec.Windows.Local {
                     m_TrayManager.DisplayMainForm += TrayManager_DisplayMainForm;
                     m_TrayManager.ExitApplication += TrayManager_ExitApplication;
 
-                    ShowMainForm(monitors);
+                    if (OpenMinimized) {
+                        m_TrayManager.DisplayNotifications = true;
+                    }
+                    else {
+                        ShowMainForm(monitors);
+                    }
                     progress.Complete = true;
                 }
             }
@@ -459,11 +464,9 @@ namespace Garvatec.Windows.Local {
         /// Raised when the local session manager reports a new session
         /// </summary>
         private void LocalSessionsManagerOnNewSession(object? sender, SessionSummaryEventArgs e) {
-            // The session is stored even when no balloon is shown. A click always opens the most
-            // recent session, even if a newer one arrived after the balloon appeared.
-            m_LastNewSession = e.Summary;
-
-            if (TrayManager!.DisplayNotifications) {
+            // Only an announced session is stored, so a click opens the session its balloon named.
+            if (TrayManager!.DisplayNotifications && TrayManager.ShowNewSessionAlerts) {
+                m_LastNewSession = e.Summary;
                 TrayManager.DisplayNotification(
                             string.Format("New {0} Session Starting", e.Summary.Application),
                             string.Format("Click to view the log"),

@@ -149,6 +149,14 @@ namespace Garvatec.Windows.Local {
                 }
             }
         }
+
+        /// <summary>
+        /// Indicates whether the user wants an alert when a new local session starts.
+        /// </summary>
+        public bool ShowNewSessionAlerts {
+            get { return m_UserPreferences.ShowNewSessionDesktopAlert; }
+        }
+
         #region Event Declarations.
 
         /// <summary>

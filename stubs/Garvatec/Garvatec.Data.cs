@@ -16,6 +16,16 @@ namespace Garvatec.Data {
     /// The bindable list of sessions that the viewer shows.
     /// </summary>
     public class SessionSummaryCollection : BindingList<ISessionSummary> {
+        /// <summary>
+        /// Raised after the views bound to the list have taken the change in. Under Mono a grid
+        /// that a listener makes visible in the middle of an addition would show the new session twice.
+        /// </summary>
+        public new event ListChangedEventHandler? ListChanged;
+
+        protected override void OnListChanged(ListChangedEventArgs e) {
+            base.OnListChanged(e);
+            ListChanged?.Invoke(this, e);
+        }
     }
 
     /// <summary>
