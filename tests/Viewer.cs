@@ -69,8 +69,12 @@ namespace Garvatec.Windows.Local.Tests {
 
             Application.DoEvents();
             Field<NotifyIcon>(tray!, "m_NotifyIcon").Dispose();
-            // Releases the single instance mutex, so the next run is a first instance again.
+            // Releases the single instance mutex, so the next run is a first instance again; and
+            // closes the live log views, which the end of the process would.
             context.Dispose();
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) {
+                form.Dispose();
+            }
             failure?.Throw();
         }
 
