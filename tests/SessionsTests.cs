@@ -3,7 +3,11 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
+using Garvatec.Data;
 using Garvatec.Windows.Local.Properties;
+using Garvatec.Windows.Local.Views;
+
+using Loupe.Extensibility.Data;
 
 using Xunit;
 
@@ -48,6 +52,41 @@ namespace Garvatec.Windows.Local.Tests {
 
                 ClickToolbar("exitButton");
             });
+        }
+
+        private sealed class Summary : ISessionSummary {
+            public Guid Id { get; } = Guid.NewGuid();
+            public string Product { get; set; } = "";
+            public string Application { get; set; } = "";
+            public string Caption { get; set; } = "";
+            public DateTimeOffset DisplayStartDateTime { get; set; }
+            public SessionStatus Status { get; set; }
+            public int CriticalCount { get; set; }
+            public int ErrorCount { get; set; }
+            public int WarningCount { get; set; }
+            public int MessageCount { get; set; }
+        }
+
+        [Fact]
+        public void TheIconIsTheWorstOfACrashCriticalsErrorsAndWarnings() {
+            SessionSummaryCollection sessions = new SessionSummaryCollection {
+                new Summary { Status = SessionStatus.Crashed },
+                new Summary { Status = SessionStatus.Normal, CriticalCount = 1, ErrorCount = 1, WarningCount = 1 },
+                new Summary { Status = SessionStatus.Running, ErrorCount = 2, WarningCount = 1 },
+                new Summary { Status = SessionStatus.Running, WarningCount = 3 },
+                new Summary { Status = SessionStatus.Normal, MessageCount = 4 }
+            };
+            using (Form form = new Form()) {
+                SessionsListGrid list = new SessionsListGrid { Dock = DockStyle.Fill };
+                form.Controls.Add(list);
+                form.Show();
+                list.Sessions = sessions;
+
+                Color?[] icons = Find<DataGridView>(list, "sessionsGridView").Rows.Cast<DataGridViewRow>()
+                                     .Select(row => (row.Cells["severityIconColumn"].FormattedValue as Bitmap)?.GetPixel(8, 8)).ToArray();
+                Color critical = Resources.Critical.GetPixel(8, 8);
+                Assert.Equal(new Color?[] { critical, critical, Resources.Error.GetPixel(8, 8), Resources.Warning.GetPixel(8, 8), null }, icons);
+            }
         }
 
         [Fact]
