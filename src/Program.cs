@@ -25,7 +25,7 @@ namespace Garvatec.Windows.Local
         // The email settings for the Email Gateway
         private const string EmailServer = "mail.vendor.example";
         private const int EmailServerPort = 587;
-        private const bool EmailUseSsl = false;
+        private const bool EmailUseSsl = true;
         private const string EmailServerUser = "relay@vendor.example";
         private const string EmailServerPassword = "<EMAIL_SERVER_PASSWORD>";
 
@@ -95,7 +95,7 @@ namespace Garvatec.Windows.Local
             try
             {
                 //open the key in HKCU (Current User) to add our startup entry
-                RegistryKey key = Registry.CurrentUser.OpenSubKey(StartupRegistryKeyName, true);
+                using RegistryKey key = Registry.CurrentUser.OpenSubKey(StartupRegistryKeyName, true);
 
                 // The entry is per-user under HKCU. Turning it off with throwOnMissingValue false
                 // does nothing when the value is already absent.

@@ -126,6 +126,8 @@ namespace Garvatec.Windows.Local {
         /// Disposes of the allocated resources for this instance.
         /// </summary>
         public void Dispose() {
+            m_ContextMenu.Dispose();
+            m_DisplayForm.Font.Dispose();
             m_Components.Dispose();
         }
 

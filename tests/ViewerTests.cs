@@ -20,6 +20,11 @@ namespace Garvatec.Windows.Local.Tests {
 
         [Fact]
         public void StartsWithTheEmptyPanelAndEndsFromTheToolbar() {
+            // The logging configuration that the start applies sends its mail over SSL.
+            AgentConfiguration configuration = new AgentConfiguration();
+            typeof(Program).GetMethod("Log_Initializing", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object?[] { null, new LogInitializingEventArgs(configuration) });
+            Assert.True(configuration.Email.UseSsl);
+
             Run(context => {
                 Assert.True(Pump(() => Window != null));
                 Assert.Equal("Local Sessions", Window!.Text);
