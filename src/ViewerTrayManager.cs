@@ -126,6 +126,7 @@ namespace Garvatec.Windows.Local {
         /// Disposes of the allocated resources for this instance.
         /// </summary>
         public void Dispose() {
+            // The menu goes first: disposing its items may measure their text with the bold font.
             m_ContextMenu.Dispose();
             m_DisplayForm.Font.Dispose();
             m_Components.Dispose();
