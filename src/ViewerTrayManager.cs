@@ -241,7 +241,7 @@ namespace Garvatec.Windows.Local {
         /// <summary>
         /// Handles the click event of the About context menu item.
         /// </summary>.
-        private void AboutForm_Click(object sender, EventArgs e1) {
+        private void AboutForm_Click(object sender, EventArgs e) {
             // raise the event to the listener(s)...
             OnDisplayAboutForm();
         }

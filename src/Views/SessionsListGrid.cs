@@ -68,7 +68,7 @@ namespace Garvatec.Windows.Local.Views
         {
             // Each bound item is cast to ISessionSummary, so the grid must only be bound to such
             // items.
-            get { return sessionsGridView.SelectedRows.Cast<DataGridViewRow>().Select(sessionSummary=> (ISessionSummary)sessionSummary.DataBoundItem).ToList(); }
+            get { return sessionsGridView.SelectedRows.Cast<DataGridViewRow>().Select(row=> (ISessionSummary)row.DataBoundItem).ToList(); }
         }
 
         /// <summary>
