@@ -64,12 +64,12 @@ namespace Garvatec.Windows.Local {
             m_Args = rawArgs;
             m_CommandArgs = startupArguments;
 
-            bool mainFormDisplayed;
+            bool createdNew;
             // The mutex is never acquired; its existence is the flag. createdNew is true only for
             // the process that created it. It must stay referenced until Dispose, or the next
             // launch would also think it is first.
-            m_SingleInstanceMutex = new Mutex(false, InstanceMutexName, out mainFormDisplayed);
-            m_IsFirstInstance = mainFormDisplayed;
+            m_SingleInstanceMutex = new Mutex(false, InstanceMutexName, out createdNew);
+            m_IsFirstInstance = createdNew;
 
             if (m_IsFirstInstance) {
                 try {
