@@ -74,9 +74,7 @@ namespace Garvatec.Windows.Local {
                         gzipStream.Flush();
                         uncompressedStream.Flush();
 
-                        byte[] uncompressedAssembly = uncompressedStream.ToArray();
-
-                        return uncompressedAssembly;
+                        return uncompressedStream.ToArray();
                     }
                 }
             }

@@ -97,7 +97,7 @@ namespace Garvatec.Windows.Local
             {
                 // A failure here is logged and tolerated. m_UserPreferences then stays null, which
                 // Restore and ReleaseManagedResources both allow for.
-                m_UserPreferences = new FormUserPreferences((Form) this, true, null);
+                m_UserPreferences = new FormUserPreferences(this, true, null);
             }
             catch(Exception ex)
             {

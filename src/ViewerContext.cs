@@ -469,7 +469,7 @@ namespace Garvatec.Windows.Local {
                 m_LastNewSession = e.Summary;
                 TrayManager.DisplayNotification(
                             string.Format("New {0} Session Starting", e.Summary.Application),
-                            string.Format("Click to view the log"),
+                            "Click to view the log",
                             LocalSessionsManagerOnDisplayLog);
             }
         }
