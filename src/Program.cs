@@ -117,7 +117,7 @@ namespace Garvatec.Windows.Local
             }
             catch(Exception ex)
             {
-                Log.ReportException(0, ex, null,"Loupe.User Interface",true,true);
+                Log.ReportException(0, ex, null,ViewerContext.LogCategory,true,true);
             }
         }
 

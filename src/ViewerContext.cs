@@ -268,7 +268,7 @@ namespace Garvatec.Windows.Local {
             m_OpenMinimized = false;
             // Any non-empty autoRun value counts; its content is not inspected. Started so, the
             // viewer stays in the tray with no window, and MainForm_Closed skips the still-running reminder.
-            string? openMinimizedArg = m_CommandArgs["autoRun"];
+            string? openMinimizedArg = m_CommandArgs[Program.AutoRunCommand];
             if (!string.IsNullOrEmpty(openMinimizedArg)) {
                 m_OpenMinimized = true;
             }
