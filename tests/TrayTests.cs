@@ -26,7 +26,7 @@ namespace Garvatec.Windows.Local.Tests {
 
         [Fact]
         public void SetAutoRunWritesAndRemovesTheStartAtLogonEntry() {
-            string home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "loupe-viewer-tests", Guid.NewGuid().ToString())).FullName;
+            string home = NewHome();
             // Mono's registry, with the Run key that Windows always has.
             string run = Directory.CreateDirectory(Path.Combine(home, ".mono", "registry", "CurrentUser", "software", "microsoft", "windows", "currentversion", "run")).FullName;
             string values = Path.Combine(run, "values.xml");

@@ -32,7 +32,7 @@ namespace Garvatec.Windows.Local.Tests {
         /// viewer has started, and must end it as a user would.
         /// </summary>
         internal static void Run(Action<ViewerContext> script, params string[] args) {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "loupe-viewer-tests", Guid.NewGuid().ToString())).FullName);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", NewHome());
             string[] commandLine = new[] { "LoupeViewer.exe" }.Concat(args).ToArray();
             ViewerContext context = new ViewerContext(commandLine, new Arguments(commandLine));
             ViewerTrayManager? tray = null;
@@ -76,6 +76,32 @@ namespace Garvatec.Windows.Local.Tests {
                 form.Dispose();
             }
             failure?.Throw();
+        }
+
+        /// <summary>
+        /// A new empty folder, for a run's own local application data.
+        /// </summary>
+        internal static string NewHome() {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "loupe-viewer-tests", Guid.NewGuid().ToString())).FullName;
+        }
+
+        /// <summary>
+        /// Does the action while closing, as the user would, each form that it opens and the pick
+        /// takes; returns what read gives for each, a line each.
+        /// </summary>
+        internal static string Closing(Func<Form, bool> pick, Func<Form, string> read, Action action) {
+            string shown = "";
+            Timer closer = new Timer { Interval = 50 };
+            closer.Tick += (sender, e) => {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(pick).ToList()) {
+                    shown += read(form) + "\n";
+                    form.Close();
+                }
+            };
+            closer.Start();
+            action();
+            closer.Dispose();
+            return shown;
         }
 
         /// <summary>

@@ -41,18 +41,8 @@ namespace Garvatec.Windows.Local.Tests {
         [Fact]
         public void TheTrayMenuShowsTheAboutBox() {
             Run(context => {
-                string? shown = null;
-                Timer closer = new Timer { Interval = 50 };
-                closer.Tick += (sender, e) => {
-                    Form? about = Application.OpenForms.OfType<AboutDialog>().SingleOrDefault();
-                    if (about != null) {
-                        shown = about.Text + "|" + string.Join("|", about.Controls.Cast<Control>().Select(control => control.Text));
-                        about.Close();
-                    }
-                };
-                closer.Start();
-                ClickTrayMenu(context, "About Loupe Viewer");
-                closer.Dispose();
+                string shown = Closing(form => form is AboutDialog, about => about.Text + "|" + string.Join("|", about.Controls.Cast<Control>().Select(control => control.Text)),
+                                       () => ClickTrayMenu(context, "About Loupe Viewer"));
 
                 Assert.Contains("About Loupe Viewer|Loupe Viewer\r\nVersion " + typeof(AboutDialog).Assembly.GetName().Version, shown);
                 ClickTrayMenu(context, "Exit");
@@ -93,21 +83,13 @@ namespace Garvatec.Windows.Local.Tests {
         public void TheHelpButtonsShowTheirAddressesWithoutABrowser() {
             Run(context => {
                 Assert.True(Pump(() => Window != null));
-                string shown = "";
-                Timer closer = new Timer { Interval = 50 };
-                closer.Tick += (sender, e) => {
-                    foreach (Form message in Application.OpenForms.Cast<Form>().Where(form => form.Text == "Unable to open web browser").ToList()) {
-                        // Mono's message box draws its text, which it keeps in this field.
-                        shown += Field<string>(message, "msgbox_text") + "\n";
-                        message.Close();
-                    }
-                };
-                closer.Start();
-                ClickToolbar("helpToolStripButton");
-                ClickToolbar("gettingStartedButton");
-                Find<Button>(Window!, "btnViewSiteVideo").PerformClick();
-                ClickToolbar("downloadToolStripButton");
-                closer.Dispose();
+                // Mono's message box draws its text, which it keeps in the field msgbox_text.
+                string shown = Closing(form => form.Text == "Unable to open web browser", message => Field<string>(message, "msgbox_text"), () => {
+                    ClickToolbar("helpToolStripButton");
+                    ClickToolbar("gettingStartedButton");
+                    Find<Button>(Window!, "btnViewSiteVideo").PerformClick();
+                    ClickToolbar("downloadToolStripButton");
+                });
 
                 Assert.Contains("http://www.vendor.example/support.aspx", shown);
                 Assert.Equal(2, shown.Split('\n').Count(line => line.Contains("http://www.vendor.example/getting-started-video.aspx")));
